@@ -104,6 +104,50 @@ namespace GraphTest
             My.StatOtherColumnsWidth = ((Width - 50 - My.StatFirstSecondThirdColumnWidth) / 7) - DWAdd;
         }
 
+        [System.Runtime.InteropServices.DllImport("gdiplus.dll")]
+        private static extern int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, IntPtr scan0, out IntPtr bitmap);
+
+        [System.Runtime.InteropServices.DllImport("gdiplus.dll")]
+        private static extern int GdipGetImageGraphicsContext(IntPtr image, out IntPtr graphics);
+
+        [System.Runtime.InteropServices.DllImport("gdiplus.dll")]
+        private static extern int GdipDeleteGraphics(IntPtr graphics);
+
+        [System.Runtime.InteropServices.DllImport("gdiplus.dll")]
+        private static extern int GdipDisposeImage(IntPtr image);
+
+        /// <summary>
+        /// Makes the off-screen grids anew: grid draws into the bitmap hBmp (specialists) and grid1
+        /// into hBmp1 (states), which MoveGrid copies from. Each holds all its rows plus the
+        /// wrap-around tail that DrawMainGrid and DrawMainGrid1 draw after the last row.
+        /// </summary>
+        public void CreateGridContext()
+        {
+            Recall();
+
+            int tail = 0;
+            for (int st = 0; st < AppSettings.Default.RowCount && StatesList.Count > 0; st++)
+                tail += StatesList[(st % StatesList.Count).ToString()].StateWorker.Count;
+
+            if (grid != null)
+            {
+                grid.Dispose();
+                grid1.Dispose();
+                GdipDeleteGraphics(hDc);
+                GdipDeleteGraphics(hDc1);
+                GdipDisposeImage(hBmp);
+                GdipDisposeImage(hBmp1);
+            }
+
+            GdipCreateBitmapFromScan0(ClientSize.Width, (int)((worker.Count + AppSettings.Default.RowCount) * My.RowsHeigth) + 1, 0, (int)System.Drawing.Imaging.PixelFormat.Format32bppArgb, IntPtr.Zero, out hBmp);
+            GdipGetImageGraphicsContext(hBmp, out hDc);
+            grid = Graphics.FromHdc(hDc);
+
+            GdipCreateBitmapFromScan0(ClientSize.Width, (int)((My.WorkerToStatesCount + Math.Max(tail, AppSettings.Default.RowCount)) * My.RowsHeigth) + 1, 0, (int)System.Drawing.Imaging.PixelFormat.Format32bppArgb, IntPtr.Zero, out hBmp1);
+            GdipGetImageGraphicsContext(hBmp1, out hDc1);
+            grid1 = Graphics.FromHdc(hDc1);
+        }
+
         public string GetMonthName(int MonthNumber)
         {
             string[] arrMonthName = { "янв", "фев", "мар", "апр", "мая", "июн", "июл", "авг", "сен", "окт", "ноя", "дек" };
@@ -635,11 +679,11 @@ namespace GraphTest
 
             Recall();
 
-            Image backImage = Image.FromFile("Images\\bg.png");
+            Image backImage = Image.FromFile("Images/bg.png");
 
-            Image avatar = Image.FromFile("Images\\fr.png");
+            Image avatar = Image.FromFile("Images/fr.png");
 
-            Image avatar1 = Image.FromFile("Images\\tbg.png");
+            Image avatar1 = Image.FromFile("Images/tbg.png");
 
             //Очищаем область
             pic.FillRectangle(Brushes.White, 0, 0, Width, Height);
@@ -693,7 +737,7 @@ namespace GraphTest
         {
             Font PosFont = new Font(FontFamily.GenericSansSerif, (int)My.CaptionHeigth, FontStyle.Bold, GraphicsUnit.Pixel);
 
-            Image offline = Image.FromFile("Images\\offline.png");
+            Image offline = Image.FromFile("Images/offline.png");
 
             TextFormatFlags flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak;
 

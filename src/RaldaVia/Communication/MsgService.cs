@@ -35,7 +35,7 @@ namespace RaldaVia.Communication
     /// <summary>
     /// Each constructor passes its arguments straight to ClientBase.
     /// </summary>
-    public class MsgServiceClient : CoreWCF.ClientBase<IMsgService>, IMsgService
+    public class MsgServiceClient : System.ServiceModel.ClientBase<IMsgService>, IMsgService
     {
         public MsgServiceClient()
         {
