@@ -5,11 +5,23 @@ namespace GraphTest
 {
     /// <summary>
     /// The panel's settings, user-scoped so that the Settings dialog can change and save them.
-    /// The defaults lay the tables out on a 1920x1080 screen.
+    /// The defaults lay the tables out on a 1920x1080 screen. The three codes are null unless set
+    /// (saved as XML, which keeps a null).
     /// </summary>
     public sealed class AppSettings : ApplicationSettingsBase
     {
         public static AppSettings Default { get; } = (AppSettings)Synchronized(new AppSettings());
+
+        public AppSettings()
+        {
+            // Mono's settings provider saves a value still taken from its default as empty text;
+            // assigned values are saved as they are.
+            SettingsSaving += (sender, e) =>
+            {
+                foreach (SettingsPropertyValue value in PropertyValues)
+                    value.PropertyValue = value.PropertyValue;
+            };
+        }
 
         [UserScopedSetting, DefaultSettingValue("0")]
         public string View2TV { get { return (string)this["View2TV"]; } set { this["View2TV"] = value; } }
@@ -98,7 +110,7 @@ namespace GraphTest
         [UserScopedSetting, DefaultSettingValue("DimGray")]
         public Color StatOddWorkerProfileColor { get { return (Color)this["StatOddWorkerProfileColor"]; } set { this["StatOddWorkerProfileColor"] = value; } }
 
-        [UserScopedSetting, DefaultSettingValue("свободно талонов")]
+        [UserScopedSetting, DefaultSettingValue("талонов")]
         public string TicketWordAbout { get { return (string)this["TicketWordAbout"]; } set { this["TicketWordAbout"] = value; } }
 
         [UserScopedSetting, DefaultSettingValue("Расписание приёма участковых врачей")]
@@ -107,13 +119,13 @@ namespace GraphTest
         [UserScopedSetting, DefaultSettingValue("Расписание приёма врачей-специалистов")]
         public string CaptionTextSpecsSchedule { get { return (string)this["CaptionTextSpecsSchedule"]; } set { this["CaptionTextSpecsSchedule"] = value; } }
 
-        [UserScopedSetting]
+        [UserScopedSetting, SettingsSerializeAs(SettingsSerializeAs.Xml)]
         public string LpuCode { get { return (string)this["LpuCode"]; } set { this["LpuCode"] = value; } }
 
-        [UserScopedSetting]
+        [UserScopedSetting, SettingsSerializeAs(SettingsSerializeAs.Xml)]
         public string BranchCode { get { return (string)this["BranchCode"]; } set { this["BranchCode"] = value; } }
 
-        [UserScopedSetting]
+        [UserScopedSetting, SettingsSerializeAs(SettingsSerializeAs.Xml)]
         public string DivCode { get { return (string)this["DivCode"]; } set { this["DivCode"] = value; } }
     }
 }

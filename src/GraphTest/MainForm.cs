@@ -396,11 +396,11 @@ namespace GraphTest
                             }
                         }
                     }
-                    Font1.Dispose();
-                    Font2.Dispose();
                 }
                 FontSpec1.Dispose();
             }
+            Font1.Dispose();
+            Font2.Dispose();
         }
 
         /// <summary>
@@ -560,8 +560,6 @@ namespace GraphTest
                                 }
                             }
                         }
-                        Font1.Dispose();
-                        Font2.Dispose();
                     }
                     CountPost++;
                 }
@@ -581,6 +579,8 @@ namespace GraphTest
 
                 FontSpec1.Dispose();
             }
+            Font1.Dispose();
+            Font2.Dispose();
 
             k = 0;
             // Top border of the whole table at y = 0. It is drawn last so no row fill covers it.
@@ -660,11 +660,14 @@ namespace GraphTest
                 }
             }
 
+            // Finalizers run here while the UI thread waits, not on their own thread while it draws.
             System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
 
             // Pushes the composed back buffer to the window; nothing drawn into grafx shows until
             // Render.
-            grafx.Render(Graphics.FromHwnd(Handle));
+            using (Graphics window = Graphics.FromHwnd(Handle))
+                grafx.Render(window);
         }
 
         /// <summary>
@@ -1014,7 +1017,8 @@ namespace GraphTest
 
             MoveGrid(grafx.Graphics, 0);
 
-            grafx.Render(Graphics.FromHwnd(Handle));
+            using (Graphics window = Graphics.FromHwnd(Handle))
+                grafx.Render(window);
 
             Invalidate();
         }
@@ -1127,7 +1131,8 @@ namespace GraphTest
                     sch = 0;
                     DrawGrid(grafx.Graphics);
                     ShowOffLine();
-                    grafx.Render(Graphics.FromHwnd(Handle));
+                    using (Graphics window = Graphics.FromHwnd(Handle))
+                        grafx.Render(window);
                     if (offlinetimer != null && !offlinetimer.Enabled)
                     {
                         offline = true;
@@ -1203,6 +1208,8 @@ namespace GraphTest
                             CreateGridContext();
 
                             DrawMainGrid();
+
+                            DrawMainGrid1();
                             timer1.Start();
                         }
                         DrawGrid(grafx.Graphics);
@@ -1213,9 +1220,10 @@ namespace GraphTest
 
                 // Scroll range L = (count - (RowCountScroll - count % RowCountScroll)) *
                 // RowsHeigth. With 23 rows, RowCountScroll 5 and RowsHeigth 100: 23 % 5 = 3, 23 -
-                // 2 = 21 rows, so L = 2100 px. With 20 rows: 20 - 5 = 15 rows, so L = 1500 px. The
-                // modulo keeps DY in [0, L).
-                DY %= ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth);
+                // 2 = 21 rows, so L = 2100 px. With 20 rows: 20 - 5 = 15 rows, so L = 1500 px. DY
+                // stops at L - 1, where the end-of-range hold below counts its ticks.
+                if (DY > ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1)
+                    DY = ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1;
 
                 MoveGrid(grafx.Graphics, DY);
 
@@ -1239,6 +1247,8 @@ namespace GraphTest
                             CreateGridContext();
 
                             DrawMainGrid();
+
+                            DrawMainGrid1();
 
                             timer1.Start();
                         }
@@ -1347,6 +1357,8 @@ namespace GraphTest
                         CreateGridContext();
 
                         DrawMainGrid1();
+
+                        DrawMainGrid();
                         timer1.Start();
                     }
                     DrawGrid(grafx.Graphics);
@@ -1388,6 +1400,8 @@ namespace GraphTest
                         CreateGridContext();
 
                         DrawMainGrid1();
+
+                        DrawMainGrid();
 
                         timer1.Start();
                     }
