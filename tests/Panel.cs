@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using GraphTest;
 using Xunit;
@@ -50,11 +49,6 @@ namespace InfoPanel.Tests
         public static MainForm Show()
         {
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            // Under Mono the WCF client's HTTP calls continue on the thread's synchronization
-            // context, which a form's thread, blocked in the call, never runs: the tests' forms
-            // get none.
-            WindowsFormsSynchronizationContext.AutoInstall = false;
-            SynchronizationContext.SetSynchronizationContext(null);
             var form = new MainForm();
             form.Show();
             form.StopTimer();

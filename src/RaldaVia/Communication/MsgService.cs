@@ -64,7 +64,19 @@ namespace RaldaVia.Communication
         public MsgResponse Operation(MsgRequest XmlStream)
         {
             // Forwards over the channel; communication failures reach the caller as exceptions.
-            return this.Channel.Operation(XmlStream);
+            // The call blocks its thread, so the channel must not continue on that thread's
+            // context (Mono's HTTP client does, and a form's thread would wait for it until the
+            // timeout).
+            var context = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                return this.Channel.Operation(XmlStream);
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            }
         }
     }
 }
