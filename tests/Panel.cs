@@ -18,9 +18,8 @@ namespace InfoPanel.Tests
     internal static class Panel
     {
         /// <summary>
-        /// Starts the stand-in, which listens on the address of its own config, and returns once
-        /// it listens. A process of its own: a host closed within this process would still take
-        /// requests that a kept-alive connection sends it.
+        /// Starts the stand-in as it runs beside the panel, a process of its own listening on the
+        /// address of its own config, and returns once it listens.
         /// </summary>
         public static IDisposable Host()
         {

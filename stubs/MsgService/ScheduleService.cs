@@ -45,6 +45,7 @@ namespace MsgService
         private static int AddPosts(DataObject request, DataObjectList posts, DataObjectList target, params string[] attrs)
         {
             DateTime begin = request.GetDateTime("DateBegin");
+            int days = request.GetInt("Count");
             int count = 0;
             foreach (DataObject post in posts)
             {
@@ -56,7 +57,7 @@ namespace MsgService
                     item.SetString(attr, post.GetString(attr));
 
                 DataObjectList dates = item.SetList("Dates");
-                for (int i = 0; i < request.GetInt("Count"); i++)
+                for (int i = 0; i < days; i++)
                 {
                     DataObject day = post.GetDataObject("Week").GetDataObject(begin.AddDays(i).DayOfWeek.ToString(), true);
                     DataObject date = dates.Add("Date");
