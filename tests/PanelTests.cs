@@ -188,6 +188,11 @@ namespace InfoPanel.Tests
                 Assert.Contains("Exception", File.ReadAllText("InfoPanel.log"));
                 Assert.Empty(form.Get<SortedList<string, Workers>>("worker"));
 
+                // A retry while the server is still away keeps the panel offline and retrying.
+                form.Tick("OfflineTimer_Tick");
+                Assert.True(form.Get<bool>("offline"));
+                Assert.True(form.Get<System.Windows.Forms.Timer>("offlinetimer").Enabled);
+
                 using (Panel.Host())
                 {
                     form.Tick("OfflineTimer_Tick");

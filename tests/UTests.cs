@@ -26,6 +26,9 @@ namespace InfoPanel.Tests
             Assert.False(U.GuidTryParse("not a guid", out result));
             Assert.Equal(Guid.Empty, result);
             Assert.False(U.GuidTryParse(null, out result));
+            Assert.False(U.GuidTryParse("{" + guid, out result));
+            Assert.False(U.GuidTryParse("(" + guid + "}", out result));
+            Assert.Equal(Guid.Empty, result);
         }
 
         [Theory]
@@ -44,11 +47,14 @@ namespace InfoPanel.Tests
         public void GetDateTimeSpanCountsWholeYearsMonthsAndDays()
         {
             DateTimeSpan span = U.GetDateTimeSpan(new DateTime(2020, 5, 10), new DateTime(2021, 5, 9));
-            Assert.Equal((0, 11, 30), (span.Years, span.Months, span.Days));
-            Assert.Equal("11 месяцев 30 дней", span.ToString());
+            Assert.Equal((0, 11, 29), (span.Years, span.Months, span.Days));
+            Assert.Equal("11 месяцев 29 дней", span.ToString());
 
             span = U.GetDateTimeSpan(new DateTime(2021, 2, 10, 23, 0, 0), new DateTime(2020, 11, 20));
-            Assert.Equal((0, 2, 20), (span.Years, span.Months, span.Days));
+            Assert.Equal((0, 2, 21), (span.Years, span.Months, span.Days));
+
+            span = U.GetDateTimeSpan(new DateTime(2021, 1, 20), new DateTime(2021, 3, 10));
+            Assert.Equal((0, 1, 18), (span.Years, span.Months, span.Days));
 
             span = U.GetDateTimeSpan(new DateTime(2020, 1, 1), new DateTime(2021, 1, 6));
             Assert.Equal("1 год 5 дней", span.ToString());

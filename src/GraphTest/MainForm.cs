@@ -1068,7 +1068,8 @@ namespace GraphTest
                         grafx = null;
                     }
 
-                    grafx = context.Allocate(this.CreateGraphics(), new Rectangle(0, 0, Width, Height));
+                    using (Graphics target = this.CreateGraphics())
+                        grafx = context.Allocate(target, new Rectangle(0, 0, Width, Height));
 
                     DrawGrid(grafx.Graphics);
 
@@ -1485,8 +1486,10 @@ namespace GraphTest
 
                 sch = 0;
 
-                offline = false;
-                offlinetimer.Stop();
+                // The loaders clear offline only when the server answered; until then the timer
+                // keeps retrying.
+                if (!offline)
+                    offlinetimer.Stop();
             }
             catch
             {

@@ -115,13 +115,15 @@ namespace RaldaVia.Communication
                     // and only elements in no namespace validate. WriteXml never writes a
                     // namespace.
                     schema.Add(string.Empty, schemaStream);
-                    settings = new XmlReaderSettings();
-                    settings.ValidationType = ValidationType.Schema;
-                    settings.Schemas = schema;
+                    XmlReaderSettings readerSettings = new XmlReaderSettings();
+                    readerSettings.ValidationType = ValidationType.Schema;
+                    readerSettings.Schemas = schema;
                     // With a handler attached, the validating reader reports schema errors to it
                     // instead of throwing. The read loops must therefore poll ValidatingException
                     // after every Read and raise the error themselves.
-                    settings.ValidationEventHandler += new ValidationEventHandler(ValidationCallBack);
+                    readerSettings.ValidationEventHandler += new ValidationEventHandler(ValidationCallBack);
+                    // Shared only once complete, so another thread never reads without validation.
+                    settings = readerSettings;
                 }
 
                 return settings;
@@ -697,9 +699,8 @@ namespace RaldaVia.Communication
         /// <param name="value">Устанавливаемое значение атрибута.</param>
         public void SetInt(string attr, int value)
         {
-            // Formatted with the current culture, while GetInt reads it back with the invariant
-            // culture.
-            this.Fields[attr] = U.UIFormat("{0}", value);
+            // Formatted with the invariant culture, which GetInt reads it back with.
+            this.Fields[attr] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>

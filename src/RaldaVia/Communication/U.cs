@@ -127,14 +127,24 @@ namespace RaldaVia.Communication
         public static bool GuidTryParse(string strGuid, out Guid result)
         {
             // Null, empty and non-matching strings give false with Guid.Empty; only matching
-            // strings reach the Guid constructor.
+            // strings reach the Guid constructor, and those it refuses give false too.
             if (string.IsNullOrEmpty(strGuid) || !new Regex(GuidMatchPattern).IsMatch(strGuid))
             {
                 result = Guid.Empty;
                 return false;
             }
 
-            result = new Guid(strGuid);
+            try
+            {
+                result = new Guid(strGuid);
+            }
+            catch (FormatException)
+            {
+                // The pattern also passes some strings the constructor refuses, such as a lone
+                // opening brace or mismatched brackets.
+                result = Guid.Empty;
+                return false;
+            }
 
             return true;
         }
@@ -231,7 +241,7 @@ namespace RaldaVia.Communication
             else if (fromDate.Month == toDate.Month && fromDate.Day > toDate.Day)
             {
                 // Same month with an earlier day: the year was already reduced above, so 11 months
-                // remain. 2020-05-10 to 2021-05-09 gives 0 years, 11 months and 30 days.
+                // remain. 2020-05-10 to 2021-05-09 gives 0 years, 11 months and 29 days.
                 result.Months = 11;
             }
             else if (fromDate.Day > toDate.Day)
@@ -246,9 +256,10 @@ namespace RaldaVia.Communication
             // Вычисляем дни.
             if (fromDate.Day > toDate.Day)
             {
-                // Borrowed days use the length of fromDate's month: 2020-11-20 to 2021-02-10 gives
-                // 30 - 20 + 10 = 20 days.
-                var daysInMonth = DateTime.DaysInMonth(fromDate.Year, fromDate.Month);
+                // Borrowed days use the length of the month before toDate's, at least fromDate's
+                // day: 2020-11-20 to 2021-02-10 gives 31 - 20 + 10 = 21 days.
+                var monthBefore = toDate.AddMonths(-1);
+                var daysInMonth = Math.Max(DateTime.DaysInMonth(monthBefore.Year, monthBefore.Month), fromDate.Day);
                 result.Days = daysInMonth - fromDate.Day + toDate.Day;
             }
             else
