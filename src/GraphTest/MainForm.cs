@@ -1223,8 +1223,7 @@ namespace GraphTest
                 // RowsHeigth. With 23 rows, RowCountScroll 5 and RowsHeigth 100: 23 % 5 = 3, 23 -
                 // 2 = 21 rows, so L = 2100 px. With 20 rows: 20 - 5 = 15 rows, so L = 1500 px. DY
                 // stops at L - 1, where the end-of-range hold below counts its ticks.
-                if (DY > ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1)
-                    DY = ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1;
+                DY = Math.Min(DY, ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1);
 
                 MoveGrid(grafx.Graphics, DY);
 
