@@ -24,13 +24,13 @@ namespace GraphTest
 
         private Graphics grid;
 
-        private IntPtr hBmp = (IntPtr)0;
+        private IntPtr hBmp = IntPtr.Zero;
 
         private IntPtr hDc1;
 
         private Graphics grid1;
 
-        private IntPtr hBmp1 = (IntPtr)0;
+        private IntPtr hBmp1 = IntPtr.Zero;
 
         private float DY;
 
@@ -158,7 +158,7 @@ namespace GraphTest
 
         public void DrawDays(Graphics pic)
         {
-            int Characters = (int)TextFormatFlags.HorizontalCenter;
+            TextFormatFlags flags = TextFormatFlags.HorizontalCenter;
 
             int dwAdd;
 
@@ -179,10 +179,10 @@ namespace GraphTest
 
                 for (int i = 0; i < 7; i++)
                 {
-                    TextRenderer.DrawText(pic, (DateTime.Today.AddDays(i).Day + " ") + GetMonthName(DateTime.Today.AddDays(i).Month - 1), DWFont, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + (i * My.StatOtherColumnsWidth) + (My.StatOtherColumnsWidth / 3.5)), (int)(My.CaptionHeigth + (My.RowsHeigth / 10)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), AppSettings.Default.TableHeadColor, (TextFormatFlags)Characters);
+                    TextRenderer.DrawText(pic, (DateTime.Today.AddDays(i).Day + " ") + GetMonthName(DateTime.Today.AddDays(i).Month - 1), DWFont, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + (i * My.StatOtherColumnsWidth) + (My.StatOtherColumnsWidth / 3.5)), (int)(My.CaptionHeigth + (My.RowsHeigth / 10)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), AppSettings.Default.TableHeadColor, flags);
                     // rusDays is keyed by the English DayOfWeek names and filled in Form1_Load.
                     // Drawing before that throws KeyNotFoundException.
-                    TextRenderer.DrawText(pic, rusDays[DateTime.Today.AddDays(i).DayOfWeek.ToString()], DWFontSmall, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + (i * My.StatOtherColumnsWidth) + (My.StatOtherColumnsWidth / 3.5)), (int)(My.CaptionHeigth + (My.RowsHeigth / 2)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, (TextFormatFlags)Characters);
+                    TextRenderer.DrawText(pic, rusDays[DateTime.Today.AddDays(i).DayOfWeek.ToString()], DWFontSmall, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + (i * My.StatOtherColumnsWidth) + (My.StatOtherColumnsWidth / 3.5)), (int)(My.CaptionHeigth + (My.RowsHeigth / 2)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
                 }
                 // Width / 40 matches the left offset at which MoveGrid places the grid, so the
                 // labels line up with the columns of the borderless window.
@@ -197,13 +197,13 @@ namespace GraphTest
 
                 pic.FillRectangle(new SolidBrush(AppSettings.Default.CaptionBgColor), My.StatFirstColumnWidth + dwAdd, My.CaptionHeigth + 1, My.StatSecondColumnWidth, (int)My.RowsHeigth);
 
-                TextRenderer.DrawText(pic, "№", DWFont, new Rectangle((int)My.StatFirstColumnWidth + dwAdd, y, (int)My.StatSecondColumnWidth, (int)My.RowsHeigth), Color.White, (TextFormatFlags)Characters);
+                TextRenderer.DrawText(pic, "№", DWFont, new Rectangle((int)My.StatFirstColumnWidth + dwAdd, y, (int)My.StatSecondColumnWidth, (int)My.RowsHeigth), Color.White, flags);
 
-                TextRenderer.DrawText(pic, "уч", DWFontSmall, new Rectangle((int)My.StatFirstColumnWidth + dwAdd, y2, (int)My.StatSecondColumnWidth, (int)My.RowsHeigth), Color.White, (TextFormatFlags)Characters);
+                TextRenderer.DrawText(pic, "уч", DWFontSmall, new Rectangle((int)My.StatFirstColumnWidth + dwAdd, y2, (int)My.StatSecondColumnWidth, (int)My.RowsHeigth), Color.White, flags);
 
-                TextRenderer.DrawText(pic, "№ каб.", DWFont, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth + dwAdd), y, (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, (TextFormatFlags)(TextFormatFlags.Default | TextFormatFlags.HorizontalCenter));
+                TextRenderer.DrawText(pic, "№ каб.", DWFont, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth + dwAdd), y, (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default | TextFormatFlags.HorizontalCenter);
 
-                TextRenderer.DrawText(pic, "отд.", DWFont, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth + dwAdd), y2, (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, (TextFormatFlags)(TextFormatFlags.Default | TextFormatFlags.HorizontalCenter));
+                TextRenderer.DrawText(pic, "отд.", DWFont, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth + dwAdd), y2, (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default | TextFormatFlags.HorizontalCenter);
             }
             else
             {
@@ -216,8 +216,8 @@ namespace GraphTest
 
                 for (int i = 0; i < 7; i++)
                 {
-                    TextRenderer.DrawText(pic, (DateTime.Today.AddDays(i).Day + " ") + GetMonthName(DateTime.Today.AddDays(i).Month - 1), DWFont, new Rectangle((int)(My.SpecSecondColumnWidth + (i * My.SpecOtherColumnsWidth) + (My.SpecOtherColumnsWidth / 3.5)), (int)(My.CaptionHeigth + (My.RowsHeigth / 10)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), AppSettings.Default.TableHeadColor, (TextFormatFlags)Characters);
-                    TextRenderer.DrawText(pic, rusDays[DateTime.Today.AddDays(i).DayOfWeek.ToString()], DWFontSmall, new Rectangle((int)(My.SpecSecondColumnWidth + (i * My.SpecOtherColumnsWidth) + (My.SpecOtherColumnsWidth / 3.5)), (int)(My.CaptionHeigth + (My.RowsHeigth / 2)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, (TextFormatFlags)Characters);
+                    TextRenderer.DrawText(pic, (DateTime.Today.AddDays(i).Day + " ") + GetMonthName(DateTime.Today.AddDays(i).Month - 1), DWFont, new Rectangle((int)(My.SpecSecondColumnWidth + (i * My.SpecOtherColumnsWidth) + (My.SpecOtherColumnsWidth / 3.5)), (int)(My.CaptionHeigth + (My.RowsHeigth / 10)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), AppSettings.Default.TableHeadColor, flags);
+                    TextRenderer.DrawText(pic, rusDays[DateTime.Today.AddDays(i).DayOfWeek.ToString()], DWFontSmall, new Rectangle((int)(My.SpecSecondColumnWidth + (i * My.SpecOtherColumnsWidth) + (My.SpecOtherColumnsWidth / 3.5)), (int)(My.CaptionHeigth + (My.RowsHeigth / 2)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
                 }
                 int x = (int)((My.SpecFirstColumnWidth / 40) + (ClientSize.Width / 50));
 
@@ -231,9 +231,9 @@ namespace GraphTest
 
                 TextRenderer.DrawText(pic, "Ф.И.О. врача", DWFontSmall, new Rectangle(x, y2, (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), Color.Black, 0);
 
-                TextRenderer.DrawText(pic, "№ каб.", DWFont, new Rectangle(x2, y, (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.Black, (TextFormatFlags)(TextFormatFlags.Default | TextFormatFlags.HorizontalCenter));
+                TextRenderer.DrawText(pic, "№ каб.", DWFont, new Rectangle(x2, y, (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default | TextFormatFlags.HorizontalCenter);
 
-                TextRenderer.DrawText(pic, "отд.", DWFont, new Rectangle(x2, y2, (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.Black, (TextFormatFlags)(TextFormatFlags.Default | TextFormatFlags.HorizontalCenter));
+                TextRenderer.DrawText(pic, "отд.", DWFont, new Rectangle(x2, y2, (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default | TextFormatFlags.HorizontalCenter);
             }
 
             // Both branches create both fonts, so disposing here covers either path.
@@ -272,46 +272,46 @@ namespace GraphTest
 
                 string strInd1 = ind6.ToString();
 
-                int flags = (int)TextFormatFlags.EndEllipsis;
+                TextFormatFlags flags = TextFormatFlags.EndEllipsis;
 
                 if (j % 2 == 0)
                 {
                     //Четные
                     grid.FillRectangle(new SolidBrush(AppSettings.Default.GridLineBgColor1), new Rectangle(0, (int)(My.RowsHeigth * j), ClientSize.Width, (int)My.RowsHeigth));
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 13)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerNameColor, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 13)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerNameColor, flags);
 
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 2.8)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerWorkerColor, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 2.8)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerWorkerColor, flags);
 
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.6)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerProfileColor, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.6)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerProfileColor, flags);
 
-                    flags = (int)(TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter);
+                    flags = TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter;
 
                     FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 2.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                    TextRenderer.DrawText(grid, worker[strInd1].Place, FontSpec1, new Rectangle((int)My.SpecFirstColumnWidth, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 10)), (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.Black, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Place, FontSpec1, new Rectangle((int)My.SpecFirstColumnWidth, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 10)), (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.Black, flags);
 
                     FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 4), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                    TextRenderer.DrawText(grid, worker[strInd1].Division, FontSpec1, new Rectangle((int)My.SpecFirstColumnWidth, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8)), (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.Black, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Division, FontSpec1, new Rectangle((int)My.SpecFirstColumnWidth, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8)), (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.Black, flags);
                 }
                 else
                 {
                     //=============================Нечетные
-                    TextRenderer.DrawText(grid, worker[strInd1].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 10)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerNameColor, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 10)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerNameColor, flags);
 
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerWorkerColor, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerWorkerColor, flags);
 
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.6)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerProfileColor, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.6)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerProfileColor, flags);
 
-                    flags = (int)(TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter);
+                    flags = TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter;
 
                     FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 2.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                    TextRenderer.DrawText(grid, worker[strInd1].Place, FontSpec1, new Rectangle((int)My.SpecFirstColumnWidth, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 10)), (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.White, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Place, FontSpec1, new Rectangle((int)My.SpecFirstColumnWidth, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 10)), (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.White, flags);
 
                     FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 4), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                    TextRenderer.DrawText(grid, worker[strInd1].Division, FontSpec1, new Rectangle((int)My.SpecFirstColumnWidth, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8)), (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.White, (TextFormatFlags)flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Division, FontSpec1, new Rectangle((int)My.SpecFirstColumnWidth, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8)), (int)(My.SpecSecondColumnWidth - My.SpecFirstColumnWidth), (int)My.RowsHeigth), Color.White, flags);
                 }
 
                 grid.DrawLine(new Pen(Color.Black, 3), 0, (int)(My.RowsHeigth * j), ClientSize.Width, (int)(My.RowsHeigth * j));
@@ -322,9 +322,9 @@ namespace GraphTest
 
                     int ind4 = (int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth);
 
-                    grid.DrawLine(Pens.Black, (int)ind4, 0, (int)ind4, (int)(My.RowsHeigth * (worker.Count + AppSettings.Default.RowCount)));
+                    grid.DrawLine(Pens.Black, ind4, 0, ind4, (int)(My.RowsHeigth * (worker.Count + AppSettings.Default.RowCount)));
 
-                    flags = (int)TextFormatFlags.HorizontalCenter;
+                    flags = TextFormatFlags.HorizontalCenter;
 
                     // A day with empty WorkTime leaves the cell blank, ticket boxes included.
                     if (worker[(strInd1)].Date[strInd].WorkTime.Length > 0)
@@ -335,17 +335,17 @@ namespace GraphTest
                         // so it needs at least 11 characters. For example, "08:30-14:15" shows "08
                         // - 14" large, with the minutes "30" and "15" smaller and higher. A
                         // shorter non-empty value throws.
-                        TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].WorkTime.Substring(0, 2) + " - " + worker[(strInd1)].Date[strInd].WorkTime.Substring(6, 2), FontSpec1, new Rectangle((int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth - My.SpecOtherColumnsWidth / 20), (int)((My.RowsHeigth * j) + (My.RowsHeigth / 6)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, (TextFormatFlags)flags);
+                        TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].WorkTime.Substring(0, 2) + " - " + worker[(strInd1)].Date[strInd].WorkTime.Substring(6, 2), FontSpec1, new Rectangle((int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth - My.SpecOtherColumnsWidth / 20), (int)((My.RowsHeigth * j) + (My.RowsHeigth / 6)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
 
                         FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                        TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].WorkTime.Substring(3, 2) + "        " + worker[(strInd1)].Date[strInd].WorkTime.Substring(9, 2), FontSpec1, new Rectangle((int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth + 1 + My.SpecOtherColumnsWidth / 10), (int)((My.RowsHeigth * j) + (My.RowsHeigth / 20)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, (TextFormatFlags)flags);
+                        TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].WorkTime.Substring(3, 2) + "        " + worker[(strInd1)].Date[strInd].WorkTime.Substring(9, 2), FontSpec1, new Rectangle((int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth + 1 + My.SpecOtherColumnsWidth / 10), (int)((My.RowsHeigth * j) + (My.RowsHeigth / 20)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
 
 
                         //шрифт для целого числа
                         FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                        flags = (int)(TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                        flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter;
 
                         //Рисуем окошки для талонов
                         if (!offline)
@@ -374,11 +374,11 @@ namespace GraphTest
 
                                 grid.FillRectangle(TicketBgBrush, ind2, height, w1, h);
 
-                                TextRenderer.DrawText(grid, "0", FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, (TextFormatFlags)flags);
+                                TextRenderer.DrawText(grid, "0", FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
 
                                 FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
-                                TextRenderer.DrawText(grid, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, (TextFormatFlags)flags);
+                                TextRenderer.DrawText(grid, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, flags);
                             }
                             else
                             {
@@ -388,11 +388,11 @@ namespace GraphTest
 
                                 grid.FillRectangle(TicketBgBrush, ind2, height, w1, h);
 
-                                TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, (TextFormatFlags)flags);
+                                TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
 
                                 FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
-                                TextRenderer.DrawText(grid, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, (TextFormatFlags)flags);
+                                TextRenderer.DrawText(grid, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, flags);
                             }
                         }
                     }
@@ -446,17 +446,17 @@ namespace GraphTest
                 {
                     string strInd1 = j.ToString();
 
-                    int flags = (int)TextFormatFlags.Default;
+                    TextFormatFlags flags = TextFormatFlags.Default;
 
                     if (CountPost % 2 == 0)
                     {
                         //Четные
                         grid1.FillRectangle(new SolidBrush(AppSettings.Default.GridLineBgColor1), new Rectangle(0, (int)(My.RowsHeigth * CountPost), ClientSize.Width, (int)My.RowsHeigth));
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 13)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerNameColor, (TextFormatFlags)flags);
+                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 13)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerNameColor, flags);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 2.8)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerWorkerColor, (TextFormatFlags)flags);
+                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 2.8)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerWorkerColor, flags);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.6)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerProfileColor, (TextFormatFlags)flags);
+                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.6)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerProfileColor, flags);
 
                         FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 2.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
@@ -469,11 +469,11 @@ namespace GraphTest
                     else
                     {
                         //=============================Нечетные
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 10)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerNameColor, (TextFormatFlags)flags);
+                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 10)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerNameColor, flags);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerWorkerColor, (TextFormatFlags)flags);
+                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerWorkerColor, flags);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.6)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerProfileColor, (TextFormatFlags)flags);
+                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.6)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerProfileColor, flags);
 
                         FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 2.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
@@ -494,25 +494,25 @@ namespace GraphTest
 
                         int ind4 = (int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth);
 
-                        grid1.DrawLine(Pens.Black, (int)ind4, 0, (int)ind4, (int)((My.WorkerToStatesCount + AppSettings.Default.RowCount) * My.RowsHeigth));
+                        grid1.DrawLine(Pens.Black, ind4, 0, ind4, (int)((My.WorkerToStatesCount + AppSettings.Default.RowCount) * My.RowsHeigth));
 
-                        flags = (int)TextFormatFlags.HorizontalCenter;
+                        flags = TextFormatFlags.HorizontalCenter;
 
                         if (StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Length > 0)
                         {
                             FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 3.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                            TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(0, 2) + " - " + StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(6, 2), FontSpec1, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth - My.StatOtherColumnsWidth / 20), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 6)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, (TextFormatFlags)flags);
+                            TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(0, 2) + " - " + StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(6, 2), FontSpec1, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth - My.StatOtherColumnsWidth / 20), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 6)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
 
                             FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                            TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(3, 2) + "        " + StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(9, 2), FontSpec1, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth + 1 + My.StatOtherColumnsWidth / 10), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 20)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, (TextFormatFlags)flags);
+                            TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(3, 2) + "        " + StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(9, 2), FontSpec1, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth + 1 + My.StatOtherColumnsWidth / 10), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 20)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
 
 
                             //шрифт для целого числа
                             FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                            flags = (int)(TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                            flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter;
 
                             //Рисуем окошки для талонов
 
@@ -538,11 +538,11 @@ namespace GraphTest
 
                                     grid1.FillRectangle(TicketBgBrush, ind2, height, w1, h);
 
-                                    TextRenderer.DrawText(grid1, "0", FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, (TextFormatFlags)flags);
+                                    TextRenderer.DrawText(grid1, "0", FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
 
                                     FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
-                                    TextRenderer.DrawText(grid1, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, (TextFormatFlags)flags);
+                                    TextRenderer.DrawText(grid1, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, flags);
                                 }
                                 else
                                 {
@@ -552,11 +552,11 @@ namespace GraphTest
 
                                     grid1.FillRectangle(TicketBgBrush, ind2, height, w1, h);
 
-                                    TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, (TextFormatFlags)flags);
+                                    TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
 
                                     FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
-                                    TextRenderer.DrawText(grid1, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, (TextFormatFlags)flags);
+                                    TextRenderer.DrawText(grid1, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, flags);
                                 }
                             }
                         }
@@ -567,15 +567,15 @@ namespace GraphTest
                 // The state-name cell spans the state's rows, leaving 1 px at the top and 3 px at
                 // the bottom. A state of 3 workers starting at row 5 with RowsHeigth 100 gets y =
                 // 501 and height 296, ending at 797. Its 3 px closing line is centred on y = 798.
-                grid1.FillRectangle(new SolidBrush(AppSettings.Default.CaptionBgColor), (int)My.StatFirstColumnWidth, (int)(((CountPost - StatesList[(strInd2)].StateWorker.Count) * My.RowsHeigth)) + (int)1, (float)My.StatSecondColumnWidth, (float)((int)((StatesList[(strInd2)].StateWorker.Count * My.RowsHeigth) - 4)));
+                grid1.FillRectangle(new SolidBrush(AppSettings.Default.CaptionBgColor), (int)My.StatFirstColumnWidth, (int)((CountPost - StatesList[(strInd2)].StateWorker.Count) * My.RowsHeigth) + 1, My.StatSecondColumnWidth, (int)(StatesList[(strInd2)].StateWorker.Count * My.RowsHeigth - 4));
 
                 grid1.DrawLine(new Pen(Color.Black, 3), 0, (int)((My.RowsHeigth * CountPost) - 2), ClientSize.Width, (int)((My.RowsHeigth * CountPost) - 2));
 
-                int flags3 = (int)(TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                TextFormatFlags flags3 = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter;
 
                 FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 2.8), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateName, FontSpec1, new Rectangle((int)My.StatFirstColumnWidth, ((int)((CountPost - StatesList[(strInd2)].StateWorker.Count) * My.RowsHeigth)) + (int)1, (int)My.StatSecondColumnWidth, (int)((StatesList[(strInd2)].StateWorker.Count * My.RowsHeigth) - 4)), Color.White, (TextFormatFlags)flags3);
+                TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateName, FontSpec1, new Rectangle((int)My.StatFirstColumnWidth, (int)((CountPost - StatesList[(strInd2)].StateWorker.Count) * My.RowsHeigth) + 1, (int)My.StatSecondColumnWidth, (int)((StatesList[(strInd2)].StateWorker.Count * My.RowsHeigth) - 4)), Color.White, flags3);
 
                 FontSpec1.Dispose();
             }
@@ -599,19 +599,19 @@ namespace GraphTest
                     // For example, 23 rows with RowCountScroll 5 give 1 + 4 = 5 segments, and at a
                     // 1920 px client width each is (1920 - 96) / 5 = 364 px. RowCountScroll must
                     // not be 0.
-                    if ((float)(worker.Count % AppSettings.Default.RowCountScroll) > 0)
+                    if (worker.Count % AppSettings.Default.RowCountScroll > 0)
                         DWLine = 1;
 
                     DWLine += worker.Count / AppSettings.Default.RowCountScroll;
 
-                    int DWLineWidth = (int)(ClientSize.Width - ClientSize.Width / 20) / DWLine;
+                    int DWLineWidth = (ClientSize.Width - ClientSize.Width / 20) / DWLine;
 
                     Image CrynfixImage = Image.FromHbitmap(hBmp);
 
                     // Copies a window of the off-screen grid, starting sdvig px down and RowCount
                     // rows high. It lands just below the day header, at (ClientSize.Width / 40,
                     // TopModuleHeigth + RowsHeigth).
-                    pic.DrawImage(CrynfixImage, (int)(ClientSize.Width / 40), (int)(My.TopModuleHeigth + My.RowsHeigth), new Rectangle(0, (int)sdvig, (int)(ClientSize.Width - ClientSize.Width / 20), (int)(My.RowsHeigth * AppSettings.Default.RowCount)), GraphicsUnit.Pixel);
+                    pic.DrawImage(CrynfixImage, ClientSize.Width / 40, (int)(My.TopModuleHeigth + My.RowsHeigth), new Rectangle(0, (int)sdvig, ClientSize.Width - ClientSize.Width / 20, (int)(My.RowsHeigth * AppSettings.Default.RowCount)), GraphicsUnit.Pixel);
 
                     CrynfixImage.Dispose();
 
@@ -621,13 +621,13 @@ namespace GraphTest
                     {
                         for (int i = 0; i < DWLine; i++)
                         {
-                            pic.FillRectangle(new SolidBrush(Color.FromArgb(242, 251, 229)), new Rectangle((int)(ClientSize.Width / 40 + 2 + i * DWLineWidth), ClientSize.Height - ClientSize.Height / 46, DWLineWidth - 2, 14));
+                            pic.FillRectangle(new SolidBrush(Color.FromArgb(242, 251, 229)), new Rectangle(ClientSize.Width / 40 + 2 + i * DWLineWidth, ClientSize.Height - ClientSize.Height / 46, DWLineWidth - 2, 14));
                         }
 
                         // The filled part is one segment plus one per page scrolled. At sdvig 0
                         // one segment is filled; with RowsHeigth 100 and RowCountScroll 5, sdvig
                         // 1000 fills 3.
-                        pic.FillRectangle(new SolidBrush(Color.FromArgb(19, 78, 158)), new Rectangle((int)(ClientSize.Width / 40), ClientSize.Height - ClientSize.Height / 46, (int)(DWLineWidth * ((sdvig / (AppSettings.Default.RowCountScroll * My.RowsHeigth)) + 1)), 14));
+                        pic.FillRectangle(new SolidBrush(Color.FromArgb(19, 78, 158)), new Rectangle(ClientSize.Width / 40, ClientSize.Height - ClientSize.Height / 46, (int)(DWLineWidth * ((sdvig / (AppSettings.Default.RowCountScroll * My.RowsHeigth)) + 1)), 14));
                     }
                 }
             }
@@ -635,16 +635,16 @@ namespace GraphTest
             {
                 if (My.WorkerToStatesCount > 0)
                 {
-                    if ((float)(My.WorkerToStatesCount % AppSettings.Default.RowCountScroll) > 0)
+                    if (My.WorkerToStatesCount % AppSettings.Default.RowCountScroll > 0)
                         DWLine = 1;
 
                     DWLine += My.WorkerToStatesCount / AppSettings.Default.RowCountScroll;
 
-                    int DWLineWidth = (int)(ClientSize.Width - ClientSize.Width / 20) / DWLine;
+                    int DWLineWidth = (ClientSize.Width - ClientSize.Width / 20) / DWLine;
 
                     Image CrynfixImage = Image.FromHbitmap(hBmp1);
 
-                    pic.DrawImage(CrynfixImage, (int)(ClientSize.Width / 40), (int)(My.TopModuleHeigth + My.RowsHeigth), new Rectangle(0, (int)sdvig, (int)(ClientSize.Width - ClientSize.Width / 20), (int)(My.RowsHeigth * AppSettings.Default.RowCount)), GraphicsUnit.Pixel);
+                    pic.DrawImage(CrynfixImage, ClientSize.Width / 40, (int)(My.TopModuleHeigth + My.RowsHeigth), new Rectangle(0, (int)sdvig, ClientSize.Width - ClientSize.Width / 20, (int)(My.RowsHeigth * AppSettings.Default.RowCount)), GraphicsUnit.Pixel);
 
                     CrynfixImage.Dispose();
 
@@ -652,10 +652,10 @@ namespace GraphTest
                     {
                         for (int i = 0; i < DWLine; i++)
                         {
-                            pic.FillRectangle(new SolidBrush(Color.FromArgb(242, 251, 229)), new Rectangle((int)(ClientSize.Width / 40 + 2 + i * DWLineWidth), ClientSize.Height - ClientSize.Height / 46, DWLineWidth - 2, 14));
+                            pic.FillRectangle(new SolidBrush(Color.FromArgb(242, 251, 229)), new Rectangle(ClientSize.Width / 40 + 2 + i * DWLineWidth, ClientSize.Height - ClientSize.Height / 46, DWLineWidth - 2, 14));
                         }
 
-                        pic.FillRectangle(new SolidBrush(Color.FromArgb(19, 78, 158)), new Rectangle((int)(ClientSize.Width / 40), ClientSize.Height - ClientSize.Height / 46, (int)(DWLineWidth * ((sdvig / (AppSettings.Default.RowCountScroll * My.RowsHeigth)) + 1)), 14));
+                        pic.FillRectangle(new SolidBrush(Color.FromArgb(19, 78, 158)), new Rectangle(ClientSize.Width / 40, ClientSize.Height - ClientSize.Height / 46, (int)(DWLineWidth * ((sdvig / (AppSettings.Default.RowCountScroll * My.RowsHeigth)) + 1)), 14));
                     }
                 }
             }
@@ -1223,14 +1223,14 @@ namespace GraphTest
                 // RowsHeigth. With 23 rows, RowCountScroll 5 and RowsHeigth 100: 23 % 5 = 3, 23 -
                 // 2 = 21 rows, so L = 2100 px. With 20 rows: 20 - 5 = 15 rows, so L = 1500 px. DY
                 // stops at L - 1, where the end-of-range hold below counts its ticks.
-                DY = Math.Min(DY, ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1);
+                DY = Math.Min(DY, ((worker.Count - (AppSettings.Default.RowCountScroll - worker.Count % AppSettings.Default.RowCountScroll)) * My.RowsHeigth) - 1);
 
                 MoveGrid(grafx.Graphics, DY);
 
                 // A step under 1.15 px, short of the end, counts as a pause. After
                 // ScrollWaitInterval ticks dDY is set to 2, so the next tick leaves this test, and
                 // the specialist data is reloaded.
-                if ((dDY < 1.15) && (DY < ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1))
+                if ((dDY < 1.15) && (DY < ((worker.Count - (AppSettings.Default.RowCountScroll - worker.Count % AppSettings.Default.RowCountScroll)) * My.RowsHeigth) - 1))
                 {
                     sch++;
                     dDY = 0;
@@ -1268,7 +1268,7 @@ namespace GraphTest
                 // End of range: hold for ScrollWaitInterval ticks, then rewind DY to 0. The view
                 // switches only if the other table has rows. Invalidate redraws the grids only
                 // while offline, because Form1_Paint does nothing otherwise.
-                if (DY >= ((float)((worker.Count - (float)(AppSettings.Default.RowCountScroll - (worker.Count % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1)
+                if (DY >= ((worker.Count - (AppSettings.Default.RowCountScroll - worker.Count % AppSettings.Default.RowCountScroll)) * My.RowsHeigth) - 1)
                 {
                     sch++;
                     dDY = 0;
@@ -1367,14 +1367,14 @@ namespace GraphTest
                 return;
             }
 
-            DY %= ((float)((My.WorkerToStatesCount - (float)(AppSettings.Default.RowCountScroll - (My.WorkerToStatesCount % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth);
+            DY %= ((My.WorkerToStatesCount - (AppSettings.Default.RowCountScroll - My.WorkerToStatesCount % AppSettings.Default.RowCountScroll)) * My.RowsHeigth);
 
             // The offset shown is DY + tmpDY. At each pause the distance DY travelled is added to
             // tmpDY and DY restarts from 0, so the easing phase is measured from the start of the
             // current group of states.
             MoveGrid(grafx.Graphics, DY + tmpDY);
 
-            if ((dDY < 1.15) && (DY < ((float)((My.WorkerToStatesCount - (float)(AppSettings.Default.RowCountScroll - (My.WorkerToStatesCount % AppSettings.Default.RowCountScroll)))) * My.RowsHeigth) - 1))
+            if ((dDY < 1.15) && (DY < ((My.WorkerToStatesCount - (AppSettings.Default.RowCountScroll - My.WorkerToStatesCount % AppSettings.Default.RowCountScroll)) * My.RowsHeigth) - 1))
             {
                 sch++;
                 dDY = 0;
