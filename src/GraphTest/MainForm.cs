@@ -268,9 +268,7 @@ namespace GraphTest
             {
                 // Rows past the end wrap to the start. With an empty list GapString is 0 and the
                 // loop never runs, so the modulo never divides by zero.
-                int ind6 = j % worker.Count;
-
-                string strInd1 = ind6.ToString();
+                string strInd1 = (j % worker.Count).ToString();
 
                 TextFormatFlags flags = TextFormatFlags.EndEllipsis;
 
@@ -278,11 +276,11 @@ namespace GraphTest
                 {
                     //Четные
                     grid.FillRectangle(new SolidBrush(AppSettings.Default.GridLineBgColor1), new Rectangle(0, (int)(My.RowsHeigth * j), ClientSize.Width, (int)My.RowsHeigth));
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 13)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerNameColor, flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 13)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerNameColor, flags);
 
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 2.8)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerWorkerColor, flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 2.8)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerWorkerColor, flags);
 
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.6)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerProfileColor, flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.6)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecEvenWorkerProfileColor, flags);
 
                     flags = TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter;
 
@@ -299,9 +297,9 @@ namespace GraphTest
                     //=============================Нечетные
                     TextRenderer.DrawText(grid, worker[strInd1].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 10)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerNameColor, flags);
 
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerWorkerColor, flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerWorkerColor, flags);
 
-                    TextRenderer.DrawText(grid, worker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.6)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerProfileColor, flags);
+                    TextRenderer.DrawText(grid, worker[strInd1].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.6)), (int)My.SpecFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.SpecOddWorkerProfileColor, flags);
 
                     flags = TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter;
 
@@ -327,7 +325,7 @@ namespace GraphTest
                     flags = TextFormatFlags.HorizontalCenter;
 
                     // A day with empty WorkTime leaves the cell blank, ticket boxes included.
-                    if (worker[(strInd1)].Date[strInd].WorkTime.Length > 0)
+                    if (worker[strInd1].Date[strInd].WorkTime.Length > 0)
                     {
                         FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 3.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
@@ -335,11 +333,11 @@ namespace GraphTest
                         // so it needs at least 11 characters. For example, "08:30-14:15" shows "08
                         // - 14" large, with the minutes "30" and "15" smaller and higher. A
                         // shorter non-empty value throws.
-                        TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].WorkTime.Substring(0, 2) + " - " + worker[(strInd1)].Date[strInd].WorkTime.Substring(6, 2), FontSpec1, new Rectangle((int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth - My.SpecOtherColumnsWidth / 20), (int)((My.RowsHeigth * j) + (My.RowsHeigth / 6)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
+                        TextRenderer.DrawText(grid, worker[strInd1].Date[strInd].WorkTime.Substring(0, 2) + " - " + worker[strInd1].Date[strInd].WorkTime.Substring(6, 2), FontSpec1, new Rectangle((int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth - My.SpecOtherColumnsWidth / 20), (int)((My.RowsHeigth * j) + (My.RowsHeigth / 6)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
 
                         FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                        TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].WorkTime.Substring(3, 2) + "        " + worker[(strInd1)].Date[strInd].WorkTime.Substring(9, 2), FontSpec1, new Rectangle((int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth + 1 + My.SpecOtherColumnsWidth / 10), (int)((My.RowsHeigth * j) + (My.RowsHeigth / 20)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
+                        TextRenderer.DrawText(grid, worker[strInd1].Date[strInd].WorkTime.Substring(3, 2) + "        " + worker[strInd1].Date[strInd].WorkTime.Substring(9, 2), FontSpec1, new Rectangle((int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth + 1 + My.SpecOtherColumnsWidth / 10), (int)((My.RowsHeigth * j) + (My.RowsHeigth / 20)), (int)My.SpecOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
 
 
                         //шрифт для целого числа
@@ -366,7 +364,7 @@ namespace GraphTest
 
                             // An empty count is shown the same as "0": the no-tickets colour and a
                             // literal "0".
-                            if (worker[(strInd1)].Date[strInd].FreeTickets == "0" || worker[(strInd1)].Date[strInd].FreeTickets == string.Empty)
+                            if (worker[strInd1].Date[strInd].FreeTickets == "0" || worker[strInd1].Date[strInd].FreeTickets == string.Empty)
                             {
                                 SolidBrush TicketBgBrush = new SolidBrush(AppSettings.Default.TicketBoxNoTicketsColor);
 
@@ -388,7 +386,7 @@ namespace GraphTest
 
                                 grid.FillRectangle(TicketBgBrush, ind2, height, w1, h);
 
-                                TextRenderer.DrawText(grid, worker[(strInd1)].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
+                                TextRenderer.DrawText(grid, worker[strInd1].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
 
                                 FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
@@ -410,13 +408,9 @@ namespace GraphTest
         /// </summary>
         public void DrawMainGrid1()
         {
-            int k;
-
             int CountPost = 0;
 
             grid1.FillRectangle(Brushes.White, new Rectangle(0, 0, ClientSize.Width, (int)((My.WorkerToStatesCount + AppSettings.Default.RowCount) * My.RowsHeigth)));
-
-            int j;
 
             Font Font1 = new Font("Tahoma", (int)(My.RowsHeigth / 5.5), FontStyle.Regular, GraphicsUnit.Point);
 
@@ -439,10 +433,9 @@ namespace GraphTest
             // each with all its workers, not RowCount rows.
             for (int st = 0; st < StatesList.Count + GapString; st++)
             {
-                int ind7 = st % StatesList.Count;
-                string strInd2 = ind7.ToString();
+                string strInd2 = (st % StatesList.Count).ToString();
 
-                for (j = 0; j < StatesList[(strInd2)].StateWorker.Count; j++)
+                for (int j = 0; j < StatesList[strInd2].StateWorker.Count; j++)
                 {
                     string strInd1 = j.ToString();
 
@@ -452,40 +445,40 @@ namespace GraphTest
                     {
                         //Четные
                         grid1.FillRectangle(new SolidBrush(AppSettings.Default.GridLineBgColor1), new Rectangle(0, (int)(My.RowsHeigth * CountPost), ClientSize.Width, (int)My.RowsHeigth));
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 13)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerNameColor, flags);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 13)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerNameColor, flags);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 2.8)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerWorkerColor, flags);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 2.8)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerWorkerColor, flags);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.6)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerProfileColor, flags);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.6)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatEvenWorkerProfileColor, flags);
 
                         FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 2.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Place, FontSpec1, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 10)), (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Place, FontSpec1, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 10)), (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default);
 
                         FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 4), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Division, FontSpec1, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8)), (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Division, FontSpec1, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8)), (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default);
                     }
                     else
                     {
                         //=============================Нечетные
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 10)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerNameColor, flags);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Name, Font2, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 10)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerNameColor, flags);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerWorkerColor, flags);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Worker, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerWorkerColor, flags);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.6)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerProfileColor, flags);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Profile, Font1, new Rectangle(0, (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.6)), (int)My.StatFirstColumnWidth, (int)My.RowsHeigth), AppSettings.Default.StatOddWorkerProfileColor, flags);
 
                         FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 2.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Place, FontSpec1, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 10)), (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Place, FontSpec1, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 10)), (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default);
 
                         FontSpec1 = new Font(FontFamily.GenericSerif, (int)(My.RowsHeigth / 4), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                        TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Division, FontSpec1, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8)), (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default);
+                        TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Division, FontSpec1, new Rectangle((int)(My.StatFirstColumnWidth + My.StatSecondColumnWidth), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8)), (int)My.StatThirdColumnWidth, (int)My.RowsHeigth), Color.Black, TextFormatFlags.Default);
                     }
                     // Thin separators go only between workers of the same state; the thick line
                     // under each state is drawn after its rows.
-                    if (StatesList[(strInd2)].StateWorker.Count > 1 && j > 0)
+                    if (StatesList[strInd2].StateWorker.Count > 1 && j > 0)
                         grid1.DrawLine(new Pen(Color.Black, 2), 0, (int)(My.RowsHeigth * CountPost), ClientSize.Width, (int)(My.RowsHeigth * CountPost));
 
                     for (int i = 0; i < 7; i++)
@@ -498,15 +491,15 @@ namespace GraphTest
 
                         flags = TextFormatFlags.HorizontalCenter;
 
-                        if (StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Length > 0)
+                        if (StatesList[strInd2].StateWorker[strInd1].Date[strInd].WorkTime.Length > 0)
                         {
                             FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 3.5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                            TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(0, 2) + " - " + StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(6, 2), FontSpec1, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth - My.StatOtherColumnsWidth / 20), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 6)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
+                            TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Date[strInd].WorkTime.Substring(0, 2) + " - " + StatesList[strInd2].StateWorker[strInd1].Date[strInd].WorkTime.Substring(6, 2), FontSpec1, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth - My.StatOtherColumnsWidth / 20), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 6)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
 
                             FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 5), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                            TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(3, 2) + "        " + StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].WorkTime.Substring(9, 2), FontSpec1, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth + 1 + My.StatOtherColumnsWidth / 10), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 20)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
+                            TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Date[strInd].WorkTime.Substring(3, 2) + "        " + StatesList[strInd2].StateWorker[strInd1].Date[strInd].WorkTime.Substring(9, 2), FontSpec1, new Rectangle((int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth + 1 + My.StatOtherColumnsWidth / 10), (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 20)), (int)My.StatOtherColumnsWidth, (int)My.RowsHeigth), Color.Black, flags);
 
 
                             //шрифт для целого числа
@@ -530,7 +523,7 @@ namespace GraphTest
 
                                 int h = (int)(My.RowsHeigth / 2.4);
 
-                                if (StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].FreeTickets == "0" || StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].FreeTickets == string.Empty)
+                                if (StatesList[strInd2].StateWorker[strInd1].Date[strInd].FreeTickets == "0" || StatesList[strInd2].StateWorker[strInd1].Date[strInd].FreeTickets == string.Empty)
                                 {
                                     SolidBrush TicketBgBrush = new SolidBrush(AppSettings.Default.TicketBoxNoTicketsColor);
 
@@ -552,7 +545,7 @@ namespace GraphTest
 
                                     grid1.FillRectangle(TicketBgBrush, ind2, height, w1, h);
 
-                                    TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateWorker[(strInd1)].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
+                                    TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
 
                                     FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
@@ -567,7 +560,7 @@ namespace GraphTest
                 // The state-name cell spans the state's rows, leaving 1 px at the top and 3 px at
                 // the bottom. A state of 3 workers starting at row 5 with RowsHeigth 100 gets y =
                 // 501 and height 296, ending at 797. Its 3 px closing line is centred on y = 798.
-                grid1.FillRectangle(new SolidBrush(AppSettings.Default.CaptionBgColor), (int)My.StatFirstColumnWidth, (int)((CountPost - StatesList[(strInd2)].StateWorker.Count) * My.RowsHeigth) + 1, My.StatSecondColumnWidth, (int)(StatesList[(strInd2)].StateWorker.Count * My.RowsHeigth - 4));
+                grid1.FillRectangle(new SolidBrush(AppSettings.Default.CaptionBgColor), (int)My.StatFirstColumnWidth, (int)((CountPost - StatesList[strInd2].StateWorker.Count) * My.RowsHeigth) + 1, My.StatSecondColumnWidth, (int)(StatesList[strInd2].StateWorker.Count * My.RowsHeigth - 4));
 
                 grid1.DrawLine(new Pen(Color.Black, 3), 0, (int)((My.RowsHeigth * CountPost) - 2), ClientSize.Width, (int)((My.RowsHeigth * CountPost) - 2));
 
@@ -575,16 +568,15 @@ namespace GraphTest
 
                 FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 2.8), FontStyle.Bold, GraphicsUnit.Pixel);
 
-                TextRenderer.DrawText(grid1, StatesList[(strInd2)].StateName, FontSpec1, new Rectangle((int)My.StatFirstColumnWidth, (int)((CountPost - StatesList[(strInd2)].StateWorker.Count) * My.RowsHeigth) + 1, (int)My.StatSecondColumnWidth, (int)((StatesList[(strInd2)].StateWorker.Count * My.RowsHeigth) - 4)), Color.White, flags3);
+                TextRenderer.DrawText(grid1, StatesList[strInd2].StateName, FontSpec1, new Rectangle((int)My.StatFirstColumnWidth, (int)((CountPost - StatesList[strInd2].StateWorker.Count) * My.RowsHeigth) + 1, (int)My.StatSecondColumnWidth, (int)((StatesList[strInd2].StateWorker.Count * My.RowsHeigth) - 4)), Color.White, flags3);
 
                 FontSpec1.Dispose();
             }
             Font1.Dispose();
             Font2.Dispose();
 
-            k = 0;
             // Top border of the whole table at y = 0. It is drawn last so no row fill covers it.
-            grid1.DrawLine(new Pen(Color.Black, 3), 0, (int)(My.RowsHeigth * k), ClientSize.Width, (int)(My.RowsHeigth * k));
+            grid1.DrawLine(new Pen(Color.Black, 3), 0, 0, ClientSize.Width, 0);
         }
 
         public void MoveGrid(Graphics pic, float sdvig)
@@ -812,11 +804,9 @@ namespace GraphTest
                         w.Place = obj2.GetString("Place");
                         // The server's Profile field fills Division in this view.
                         w.Division = obj2.GetString("Profile");
-                        DataObjectList DOL = obj2.GetList("Dates");
-
                         w.Date = new SortedList<string, WorkersDate>();
 
-                        foreach (DataObject obj3 in DOL)
+                        foreach (DataObject obj3 in obj2.GetList("Dates"))
                         {
                             WDate.WorkTime = obj3.GetString("WorkTime");
 
@@ -915,10 +905,7 @@ namespace GraphTest
                             // Position is 1-based within its state.
                             w.Position = WorkerCount + 1;
                             w.Date = new SortedList<string, WorkersDate>();
-                            DataObjectList DOL = obj2.GetList("Dates");
-
-                            w.Date = new SortedList<string, WorkersDate>();
-                            foreach (DataObject obj3 in DOL)
+                            foreach (DataObject obj3 in obj2.GetList("Dates"))
                             {
                                 WDate.WorkTime = obj3.GetString("WorkTime");
 
@@ -1093,11 +1080,10 @@ namespace GraphTest
         /// </summary>
         private float GetGroupsHeigth(int StartIndex, int Count)
         {
-            int i;
             float sm = 0;
-            for (i = StartIndex; i < StartIndex + Count; i++)
+            for (int i = StartIndex; i < StartIndex + Count; i++)
             {
-                sm += StatesList[(i.ToString())].StateWorker.Count;
+                sm += StatesList[i.ToString()].StateWorker.Count;
             }
             this.Text = " = " + sm.ToString();
             return sm;
@@ -1418,7 +1404,6 @@ namespace GraphTest
             // and the view switches if the other table has rows.
             if (gr >= StatesList.Count)
             {
-                dDY = 0;
                 dDY = 0;
                 sch = 0;
                 gr = 0;
