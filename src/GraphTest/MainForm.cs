@@ -318,9 +318,9 @@ namespace GraphTest
                 {
                     string strInd = i.ToString();
 
-                    int ind4 = (int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth);
+                    int columnX = (int)(My.SpecSecondColumnWidth + i * My.SpecOtherColumnsWidth);
 
-                    grid.DrawLine(Pens.Black, ind4, 0, ind4, (int)(My.RowsHeigth * (worker.Count + AppSettings.Default.RowCount)));
+                    grid.DrawLine(Pens.Black, columnX, 0, columnX, (int)(My.RowsHeigth * (worker.Count + AppSettings.Default.RowCount)));
 
                     flags = TextFormatFlags.HorizontalCenter;
 
@@ -350,11 +350,11 @@ namespace GraphTest
                         {
                             // With a 200 px day column, the count box starts 142 px in and is 50
                             // px wide. The label box starts 8 px in and is 133 px wide.
-                            int ind1 = (int)((My.SpecSecondColumnWidth + (i * My.SpecOtherColumnsWidth)) + My.SpecOtherColumnsWidth / 1.4);
+                            int countBoxX = (int)((My.SpecSecondColumnWidth + (i * My.SpecOtherColumnsWidth)) + My.SpecOtherColumnsWidth / 1.4);
 
-                            int ind2 = (int)((My.SpecSecondColumnWidth + (i * My.SpecOtherColumnsWidth)) + My.SpecOtherColumnsWidth / 24);
+                            int labelBoxX = (int)((My.SpecSecondColumnWidth + (i * My.SpecOtherColumnsWidth)) + My.SpecOtherColumnsWidth / 24);
 
-                            int height = (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8));
+                            int boxY = (int)((My.RowsHeigth * j) + (My.RowsHeigth / 1.8));
 
                             int w0 = (int)(My.SpecOtherColumnsWidth / 4);
 
@@ -368,29 +368,29 @@ namespace GraphTest
                             {
                                 SolidBrush TicketBgBrush = new SolidBrush(AppSettings.Default.TicketBoxNoTicketsColor);
 
-                                grid.FillRectangle(TicketBgBrush, ind1, height, w0, h);
+                                grid.FillRectangle(TicketBgBrush, countBoxX, boxY, w0, h);
 
-                                grid.FillRectangle(TicketBgBrush, ind2, height, w1, h);
+                                grid.FillRectangle(TicketBgBrush, labelBoxX, boxY, w1, h);
 
-                                TextRenderer.DrawText(grid, "0", FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
+                                TextRenderer.DrawText(grid, "0", FontSpec1, new Rectangle(countBoxX, boxY, w0, h), Color.White, flags);
 
                                 FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
-                                TextRenderer.DrawText(grid, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, flags);
+                                TextRenderer.DrawText(grid, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(labelBoxX, boxY, w1, h), Color.White, flags);
                             }
                             else
                             {
                                 SolidBrush TicketBgBrush = new SolidBrush(AppSettings.Default.TicketBoxWithTicketsColor);
 
-                                grid.FillRectangle(TicketBgBrush, ind1, height, w0, h);
+                                grid.FillRectangle(TicketBgBrush, countBoxX, boxY, w0, h);
 
-                                grid.FillRectangle(TicketBgBrush, ind2, height, w1, h);
+                                grid.FillRectangle(TicketBgBrush, labelBoxX, boxY, w1, h);
 
-                                TextRenderer.DrawText(grid, worker[strInd1].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
+                                TextRenderer.DrawText(grid, worker[strInd1].Date[strInd].FreeTickets, FontSpec1, new Rectangle(countBoxX, boxY, w0, h), Color.White, flags);
 
                                 FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
-                                TextRenderer.DrawText(grid, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, flags);
+                                TextRenderer.DrawText(grid, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(labelBoxX, boxY, w1, h), Color.White, flags);
                             }
                         }
                     }
@@ -485,9 +485,9 @@ namespace GraphTest
                     {
                         string strInd = i.ToString();
 
-                        int ind4 = (int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth);
+                        int columnX = (int)(My.StatFirstSecondThirdColumnWidth + i * My.StatOtherColumnsWidth);
 
-                        grid1.DrawLine(Pens.Black, ind4, 0, ind4, (int)((My.WorkerToStatesCount + AppSettings.Default.RowCount) * My.RowsHeigth));
+                        grid1.DrawLine(Pens.Black, columnX, 0, columnX, (int)((My.WorkerToStatesCount + AppSettings.Default.RowCount) * My.RowsHeigth));
 
                         flags = TextFormatFlags.HorizontalCenter;
 
@@ -511,11 +511,11 @@ namespace GraphTest
 
                             if (!offline)
                             {
-                                int ind1 = (int)((My.StatFirstSecondThirdColumnWidth + (i * My.StatOtherColumnsWidth)) + My.StatOtherColumnsWidth / 1.4);
+                                int countBoxX = (int)((My.StatFirstSecondThirdColumnWidth + (i * My.StatOtherColumnsWidth)) + My.StatOtherColumnsWidth / 1.4);
 
-                                int ind2 = (int)((My.StatFirstSecondThirdColumnWidth + (i * My.StatOtherColumnsWidth)) + My.StatOtherColumnsWidth / 24);
+                                int labelBoxX = (int)((My.StatFirstSecondThirdColumnWidth + (i * My.StatOtherColumnsWidth)) + My.StatOtherColumnsWidth / 24);
 
-                                int height = (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8));
+                                int boxY = (int)((My.RowsHeigth * CountPost) + (My.RowsHeigth / 1.8));
 
                                 int w0 = (int)(My.StatOtherColumnsWidth / 4);
 
@@ -527,29 +527,29 @@ namespace GraphTest
                                 {
                                     SolidBrush TicketBgBrush = new SolidBrush(AppSettings.Default.TicketBoxNoTicketsColor);
 
-                                    grid1.FillRectangle(TicketBgBrush, ind1, height, w0, h);
+                                    grid1.FillRectangle(TicketBgBrush, countBoxX, boxY, w0, h);
 
-                                    grid1.FillRectangle(TicketBgBrush, ind2, height, w1, h);
+                                    grid1.FillRectangle(TicketBgBrush, labelBoxX, boxY, w1, h);
 
-                                    TextRenderer.DrawText(grid1, "0", FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
+                                    TextRenderer.DrawText(grid1, "0", FontSpec1, new Rectangle(countBoxX, boxY, w0, h), Color.White, flags);
 
                                     FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
-                                    TextRenderer.DrawText(grid1, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, flags);
+                                    TextRenderer.DrawText(grid1, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(labelBoxX, boxY, w1, h), Color.White, flags);
                                 }
                                 else
                                 {
                                     SolidBrush TicketBgBrush = new SolidBrush(AppSettings.Default.TicketBoxWithTicketsColor);
 
-                                    grid1.FillRectangle(TicketBgBrush, ind1, height, w0, h);
+                                    grid1.FillRectangle(TicketBgBrush, countBoxX, boxY, w0, h);
 
-                                    grid1.FillRectangle(TicketBgBrush, ind2, height, w1, h);
+                                    grid1.FillRectangle(TicketBgBrush, labelBoxX, boxY, w1, h);
 
-                                    TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Date[strInd].FreeTickets, FontSpec1, new Rectangle(ind1, height, w0, h), Color.White, flags);
+                                    TextRenderer.DrawText(grid1, StatesList[strInd2].StateWorker[strInd1].Date[strInd].FreeTickets, FontSpec1, new Rectangle(countBoxX, boxY, w0, h), Color.White, flags);
 
                                     FontSpec1 = new Font("Verdana", (int)(My.RowsHeigth / 4), FontStyle.Regular, GraphicsUnit.Pixel);
 
-                                    TextRenderer.DrawText(grid1, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(ind2, height, w1, h), Color.White, flags);
+                                    TextRenderer.DrawText(grid1, AppSettings.Default.TicketWordAbout, FontSpec1, new Rectangle(labelBoxX, boxY, w1, h), Color.White, flags);
                                 }
                             }
                         }
@@ -598,14 +598,14 @@ namespace GraphTest
 
                     int DWLineWidth = (ClientSize.Width - ClientSize.Width / 20) / DWLine;
 
-                    Image CrynfixImage = Image.FromHbitmap(hBmp);
+                    Image gridImage = Image.FromHbitmap(hBmp);
 
                     // Copies a window of the off-screen grid, starting sdvig px down and RowCount
                     // rows high. It lands just below the day header, at (ClientSize.Width / 40,
                     // TopModuleHeigth + RowsHeigth).
-                    pic.DrawImage(CrynfixImage, ClientSize.Width / 40, (int)(My.TopModuleHeigth + My.RowsHeigth), new Rectangle(0, (int)sdvig, ClientSize.Width - ClientSize.Width / 20, (int)(My.RowsHeigth * AppSettings.Default.RowCount)), GraphicsUnit.Pixel);
+                    pic.DrawImage(gridImage, ClientSize.Width / 40, (int)(My.TopModuleHeigth + My.RowsHeigth), new Rectangle(0, (int)sdvig, ClientSize.Width - ClientSize.Width / 20, (int)(My.RowsHeigth * AppSettings.Default.RowCount)), GraphicsUnit.Pixel);
 
-                    CrynfixImage.Dispose();
+                    gridImage.Dispose();
 
                     // The bar is drawn only when the rows exceed what fits, that is, when the
                     // table scrolls.
@@ -634,11 +634,11 @@ namespace GraphTest
 
                     int DWLineWidth = (ClientSize.Width - ClientSize.Width / 20) / DWLine;
 
-                    Image CrynfixImage = Image.FromHbitmap(hBmp1);
+                    Image gridImage = Image.FromHbitmap(hBmp1);
 
-                    pic.DrawImage(CrynfixImage, ClientSize.Width / 40, (int)(My.TopModuleHeigth + My.RowsHeigth), new Rectangle(0, (int)sdvig, ClientSize.Width - ClientSize.Width / 20, (int)(My.RowsHeigth * AppSettings.Default.RowCount)), GraphicsUnit.Pixel);
+                    pic.DrawImage(gridImage, ClientSize.Width / 40, (int)(My.TopModuleHeigth + My.RowsHeigth), new Rectangle(0, (int)sdvig, ClientSize.Width - ClientSize.Width / 20, (int)(My.RowsHeigth * AppSettings.Default.RowCount)), GraphicsUnit.Pixel);
 
-                    CrynfixImage.Dispose();
+                    gridImage.Dispose();
 
                     if (My.WorkerToStatesCount > AppSettings.Default.RowCount)
                     {
@@ -676,9 +676,9 @@ namespace GraphTest
 
             Image backImage = Image.FromFile("Images/bg.png");
 
-            Image avatar = Image.FromFile("Images/fr.png");
+            Image firstRowImage = Image.FromFile("Images/fr.png");
 
-            Image avatar1 = Image.FromFile("Images/tbg.png");
+            Image tableBgImage = Image.FromFile("Images/tbg.png");
 
             //Очищаем область
             pic.FillRectangle(Brushes.White, 0, 0, Width, Height);
@@ -694,7 +694,7 @@ namespace GraphTest
 
             //Верхний ряд
             if (AppSettings.Default.ShowFirstRow)
-                pic.DrawImage(avatar, new Rectangle(ClientSize.Width / 120, (int)(My.CaptionHeigth + My.RowsHeigth), ClientSize.Width - ClientSize.Width / 60, (int)My.FirstRowHeigth), new Rectangle(0, 0, avatar.Width, avatar.Height), GraphicsUnit.Pixel);
+                pic.DrawImage(firstRowImage, new Rectangle(ClientSize.Width / 120, (int)(My.CaptionHeigth + My.RowsHeigth), ClientSize.Width - ClientSize.Width / 60, (int)My.FirstRowHeigth), new Rectangle(0, 0, firstRowImage.Width, firstRowImage.Height), GraphicsUnit.Pixel);
 
             TextFormatFlags flags = TextFormatFlags.HorizontalCenter;
 
@@ -720,8 +720,8 @@ namespace GraphTest
             DrawDays(grafx.Graphics);
 
             backImage.Dispose();
-            avatar.Dispose();
-            avatar1.Dispose();
+            firstRowImage.Dispose();
+            tableBgImage.Dispose();
         }
 
         /// <summary>
@@ -732,15 +732,15 @@ namespace GraphTest
         {
             Font PosFont = new Font(FontFamily.GenericSansSerif, (int)My.CaptionHeigth, FontStyle.Bold, GraphicsUnit.Pixel);
 
-            Image offline = Image.FromFile("Images/offline.png");
+            Image offlineImage = Image.FromFile("Images/offline.png");
 
             TextFormatFlags flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak;
 
             TextRenderer.DrawText(grafx.Graphics, "НЕТ СОЕДИНЕНИЯ С СЕРВЕРОМ", PosFont, new Rectangle(0, 0, Width, Height), Color.Black, flags);
 
-            grafx.Graphics.DrawImage(offline, 0, 0, ClientSize.Width, ClientSize.Height);
+            grafx.Graphics.DrawImage(offlineImage, 0, 0, ClientSize.Width, ClientSize.Height);
 
-            offline.Dispose();
+            offlineImage.Dispose();
         }
         
         /// <summary>
@@ -795,27 +795,27 @@ namespace GraphTest
 
                     worker.Clear();
 
-                    foreach (DataObject obj2 in DataObject.Deserialize(response.XML).GetList("Posts"))
+                    foreach (DataObject post in DataObject.Deserialize(response.XML).GetList("Posts"))
                     {
 
-                        w.Name = obj2.GetString("Name");
+                        w.Name = post.GetString("Name");
 
-                        w.Worker = obj2.GetString("Worker");
-                        w.Place = obj2.GetString("Place");
+                        w.Worker = post.GetString("Worker");
+                        w.Place = post.GetString("Place");
                         // The server's Profile field fills Division in this view.
-                        w.Division = obj2.GetString("Profile");
+                        w.Division = post.GetString("Profile");
                         w.Date = new SortedList<string, WorkersDate>();
 
-                        foreach (DataObject obj3 in obj2.GetList("Dates"))
+                        foreach (DataObject day in post.GetList("Dates"))
                         {
-                            WDate.WorkTime = obj3.GetString("WorkTime");
+                            WDate.WorkTime = day.GetString("WorkTime");
 
-                            WDate.FreeTickets = obj3.GetString("FreeTickets");
+                            WDate.FreeTickets = day.GetString("FreeTickets");
 
                             // Days are keyed by the server's "Index" string. Drawing looks up "0"
                             // to "6", so all of those must be present. A duplicate Index throws
                             // and takes the offline path.
-                            w.Date.Add(obj3.GetString("Index"), WDate);
+                            w.Date.Add(day.GetString("Index"), WDate);
                         }
 
                         // Rows are keyed "0", "1", … in arrival order, which DrawMainGrid looks up
@@ -890,28 +890,28 @@ namespace GraphTest
 
                     StatesList.Clear();
 
-                    foreach (DataObject obj0 in DataObject.Deserialize(response.XML).GetList("States"))
+                    foreach (DataObject stateData in DataObject.Deserialize(response.XML).GetList("States"))
                     {
-                        state.StateName = obj0.GetString("Name");
+                        state.StateName = stateData.GetString("Name");
                         state.StateWorker = new SortedList<string, Workers>();
                         WorkerCount = 0;
-                        foreach (DataObject obj2 in obj0.GetList("Posts"))
+                        foreach (DataObject post in stateData.GetList("Posts"))
                         {
-                            w.Name = obj2.GetString("Worker");
-                            w.Worker = obj2.GetString("Sister");
-                            w.Place = obj2.GetString("Place");
-                            w.Division = obj2.GetString("Division");
-                            w.Profile = obj2.GetString("Profile");
+                            w.Name = post.GetString("Worker");
+                            w.Worker = post.GetString("Sister");
+                            w.Place = post.GetString("Place");
+                            w.Division = post.GetString("Division");
+                            w.Profile = post.GetString("Profile");
                             // Position is 1-based within its state.
                             w.Position = WorkerCount + 1;
                             w.Date = new SortedList<string, WorkersDate>();
-                            foreach (DataObject obj3 in obj2.GetList("Dates"))
+                            foreach (DataObject day in post.GetList("Dates"))
                             {
-                                WDate.WorkTime = obj3.GetString("WorkTime");
+                                WDate.WorkTime = day.GetString("WorkTime");
 
-                                WDate.FreeTickets = obj3.GetString("FreeTickets");
+                                WDate.FreeTickets = day.GetString("FreeTickets");
 
-                                w.Date.Add(obj3.GetString("Index"), WDate);
+                                w.Date.Add(day.GetString("Index"), WDate);
                             }
                             state.StateWorker.Add(WorkerCount.ToString(), w);
                             WorkerCount++;
